@@ -64,6 +64,25 @@ namespace IEDownloadCatcher
             }
         }
 
+        int IObjectWithSite.SetSite(object site)
+        {
+            // The browser hands its site on load and null when it lets go of the object; only a
+            // kept browser raises BeforeNavigate2 to the handler below.
+            if (site != null)
+            {
+                m_pIWebBrowser = (IWebBrowser2)site;
+                ((DWebBrowserEvents2_Event)m_pIWebBrowser).BeforeNavigate2 +=
+                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforenavigateEventHandler);
+            }
+            else
+            {
+                ((DWebBrowserEvents2_Event)m_pIWebBrowser).BeforeNavigate2 -=
+                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforenavigateEventHandler);
+                m_pIWebBrowser = null;
+            }
+            return 0;
+        }
+
         void IObjectWithSite.GetSite(ref Guid riid, out IntPtr ppvSite)
         {
             // Queries the stored browser for the requested interface; the temporary IUnknown

@@ -45,9 +45,6 @@ namespace IEDownloadCatcher
                 {
                     path += "\\Faster Downloader.exe";
                 }
-                
-                // The path is quoted because it may contain spaces, as the executable name does.
-                path = "\"" + path + "\"";
 
                 ProcessStartInfo process_info = new ProcessStartInfo(path);
 

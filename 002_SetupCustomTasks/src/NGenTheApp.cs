@@ -90,6 +90,12 @@ namespace SetupCustomTasks
 
 		private void CheckFirefoxRunning()
 		{
+			// The add-on is unpacked into Firefox's folder, so a running Firefox is asked to close
+			// first; the setup goes on once the box is closed.
+			if(Process.GetProcessesByName("firefox").Length > 0)
+			{
+				System.Windows.Forms.MessageBox.Show("Please close Firefox, then click OK to go on.");
+			}
 		}
 
 
