@@ -78,6 +78,15 @@ public class CatcherTests
         // Without a new navigation the referer is guessed and no cookie is sent.
         Download(manager, "http://other.test/dir/y.zip");
         Assert.Equal("-url http://other.test/dir/y.zip -referer http://other.test/dir/index.html", DownloaderLine(1));
+
+        // A page without cookies, reached from one with cookies, hands on none of the earlier page's.
+        browser.Click("http://other.test/page.html");
+        ((IObjectWithSite)manager).SetSite(null);
+        StandInBrowser noCookies = new StandInBrowser("http://other.test/page.html", null);
+        ((IObjectWithSite)manager).SetSite(noCookies);
+        noCookies.Click("http://other.test/z.zip");
+        Download(manager, "http://other.test/z.zip");
+        Assert.Equal("-url http://other.test/z.zip -referer http://other.test/page.html", DownloaderLine(2));
     }
 
     [Fact]

@@ -42,7 +42,7 @@ namespace IEDownloadCatcher
         [PreserveSig]
         int SetSite([MarshalAs(UnmanagedType.IUnknown)]Object site);
         [PreserveSig]
-        void GetSite(ref Guid guid, // Interface id of the interface that's being queried
+        int GetSite(ref Guid guid, // Interface id of the interface that's being queried
             out IntPtr ppvSite
             );
 

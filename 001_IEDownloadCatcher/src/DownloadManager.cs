@@ -83,13 +83,14 @@ namespace IEDownloadCatcher
             return 0;
         }
 
-        void IObjectWithSite.GetSite(ref Guid riid, out IntPtr ppvSite)
+        int IObjectWithSite.GetSite(ref Guid riid, out IntPtr ppvSite)
         {
-            // Queries the stored browser for the requested interface; the temporary IUnknown
-            // reference is released right after.
+            // Queries the stored browser for the requested interface and returns the query's
+            // status; the temporary IUnknown reference is released right after.
             IntPtr pUnk = Marshal.GetIUnknownForObject(m_pIWebBrowser);
-            Marshal.QueryInterface(pUnk, ref riid, out ppvSite);
+            int hr = Marshal.QueryInterface(pUnk, ref riid, out ppvSite);
             Marshal.Release(pUnk);
+            return hr;
         }
 
         private IWebBrowser2 m_pIWebBrowser;
@@ -117,6 +118,12 @@ namespace IEDownloadCatcher
                 {
                     string domainCookie = myDocument.cookie;
                     RegistryManager.SaveToRegistry("Cookie", domainCookie);
+                }
+                // A page without cookies, or a document that is not HTML, clears the ones saved
+                // from the page before.
+                else if (RegistryManager.GetFromRegistry("Cookie") != null)
+                {
+                    RegistryManager.DeleteFromRegistry("Cookie");
                 }
             }
             catch
