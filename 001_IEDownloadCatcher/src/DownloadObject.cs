@@ -56,7 +56,7 @@ namespace IEDownloadCatcher
                 process_info.RedirectStandardOutput = true;
                 process_info.Arguments = GetArguments();
 
-                Process.Start(process_info);
+                Process.Start(process_info).Dispose();
 
             }
             catch

@@ -22,12 +22,12 @@ namespace IEDownloadCatcher
             try
             {
                 RegistryKey regCU = Registry.CurrentUser;
-                RegistryKey keySIRegisteryClass =
-                    regCU.CreateSubKey(baseRegistryHistoryKey);
-                if (keySIRegisteryClass != null)
-                {
-					keySIRegisteryClass.DeleteValue(subKey);
-				}
+                using (RegistryKey keySIRegisteryClass =
+                    regCU.CreateSubKey(baseRegistryHistoryKey))
+                    if (keySIRegisteryClass != null)
+                    {
+						keySIRegisteryClass.DeleteValue(subKey);
+					}
             }
             catch (Exception e)
             {
@@ -41,12 +41,11 @@ namespace IEDownloadCatcher
             try
             {
                 RegistryKey regCU = Registry.CurrentUser;
-                RegistryKey keySIRegisteryClass =
-                    regCU.CreateSubKey(baseRegistryHistoryKey);
-                    
                 // Any failure here, including a null key, is reported in a message box instead of
                 // being thrown.
-                keySIRegisteryClass.SetValue(subKey, toSave);
+                using (RegistryKey keySIRegisteryClass =
+                    regCU.CreateSubKey(baseRegistryHistoryKey))
+                    keySIRegisteryClass.SetValue(subKey, toSave);
             }
             catch (Exception e)
             {
@@ -65,20 +64,20 @@ namespace IEDownloadCatcher
             RegistryKey regCU = Registry.CurrentUser;
             // OpenSubKey opens read-only and returns null if the key does not exist, so nothing is
             // created here.
-            RegistryKey keySIRegisteryClass =
-                regCU.OpenSubKey(baseRegistryHistoryKey);
-            if (keySIRegisteryClass != null)
-            {
-                try
+            using (RegistryKey keySIRegisteryClass =
+                regCU.OpenSubKey(baseRegistryHistoryKey))
+                if (keySIRegisteryClass != null)
                 {
-                    returnValue = (string)keySIRegisteryClass.GetValue(subKey);
+                    try
+                    {
+                        returnValue = (string)keySIRegisteryClass.GetValue(subKey);
+                    }
+                    catch (Exception e)
+                    {
+                        MessageBox.Show("Reading registry " +
+                            subKey + ":" + e);
+                    }
                 }
-                catch (Exception e)
-                {
-                    MessageBox.Show("Reading registry " +
-                        subKey + ":" + e);
-                }
-            }
 
             return returnValue;
         }
@@ -91,19 +90,19 @@ namespace IEDownloadCatcher
 			string returnValue = null;
 			Microsoft.Win32.RegistryKey regCU =
 			   Microsoft.Win32.Registry.CurrentUser;
-			Microsoft.Win32.RegistryKey keySIRegisteryClass =
-				regCU.OpenSubKey(baseRegistryKey);
-			if (keySIRegisteryClass != null)
-			{
-				try
+			using (Microsoft.Win32.RegistryKey keySIRegisteryClass =
+				regCU.OpenSubKey(baseRegistryKey))
+				if (keySIRegisteryClass != null)
 				{
-					returnValue = (string)keySIRegisteryClass.GetValue("root");
+					try
+					{
+						returnValue = (string)keySIRegisteryClass.GetValue("root");
+					}
+					catch (Exception e)
+					{
+						MessageBox.Show("Reading registry root:" + e);
+					}
 				}
-				catch (Exception e)
-				{
-					MessageBox.Show("Reading registry root:" + e);
-				}
-			}
 			return returnValue;
         }
 
@@ -111,19 +110,19 @@ namespace IEDownloadCatcher
 		public static void SetMyPath(string path)
 		{
 			RegistryKey regCU = Registry.CurrentUser;
-			RegistryKey keySIRegisteryClass =
-				regCU.CreateSubKey(baseRegistryKey);
-			if (keySIRegisteryClass != null)
-			{
-				try
+			using (RegistryKey keySIRegisteryClass =
+				regCU.CreateSubKey(baseRegistryKey))
+				if (keySIRegisteryClass != null)
 				{
-					keySIRegisteryClass.SetValue("root", path);
-				}
-				catch (Exception e)
-				{
-					MessageBox.Show("Writing registry root:" + e);
-				}
-			}		
+					try
+					{
+						keySIRegisteryClass.SetValue("root", path);
+					}
+					catch (Exception e)
+					{
+						MessageBox.Show("Writing registry root:" + e);
+					}
+				}		
 		}
     }
 }

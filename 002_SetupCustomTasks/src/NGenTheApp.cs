@@ -286,8 +286,8 @@ namespace SetupCustomTasks
 		/// <returns>True if successfully extracted files</returns>
 		private static bool Unzip(string strFileName, string strExtractTo)
 		{
-			Stream stream = File.OpenRead(strFileName);
-			return Unzip(stream, strExtractTo);
+			using (Stream stream = File.OpenRead(strFileName))
+				return Unzip(stream, strExtractTo);
 		}
 
 		/// <summary>
