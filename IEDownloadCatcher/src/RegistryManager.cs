@@ -17,40 +17,40 @@ namespace IEDownloadCatcher
         /// CreateSubKey makes the history key exist first; DeleteValue throws if the value is
         /// missing, which ends in a message box.
         /// </summary>
-        internal static void DeleteFromRegistry(string subKey)
+        internal static void DeleteFromRegistry(string valueName)
         {
             try
             {
                 RegistryKey regCU = Registry.CurrentUser;
-                using (RegistryKey keySIRegisteryClass =
+                using (RegistryKey key =
                     regCU.CreateSubKey(baseRegistryHistoryKey))
-                    if (keySIRegisteryClass != null)
+                    if (key != null)
                     {
-						keySIRegisteryClass.DeleteValue(subKey);
+						key.DeleteValue(valueName);
 					}
             }
             catch (Exception e)
             {
                 MessageBox.Show("Delete from registry " +
-                    subKey + ":" + e);
+                    valueName + ":" + e);
             }
         }
 
-        internal static void SaveToRegistry(string subKey, string toSave)
+        internal static void SaveToRegistry(string valueName, string toSave)
         {
             try
             {
                 RegistryKey regCU = Registry.CurrentUser;
                 // Any failure here, including a null key, is reported in a message box instead of
                 // being thrown.
-                using (RegistryKey keySIRegisteryClass =
+                using (RegistryKey key =
                     regCU.CreateSubKey(baseRegistryHistoryKey))
-                    keySIRegisteryClass.SetValue(subKey, toSave);
+                    key.SetValue(valueName, toSave);
             }
             catch (Exception e)
             {
                 MessageBox.Show("Writing registry " +
-                    subKey + ":" + e);
+                    valueName + ":" + e);
             }
         }
 
@@ -58,24 +58,24 @@ namespace IEDownloadCatcher
         /// Returns null when the key or value is missing, or when the value cannot be read as a
         /// string.
         /// </summary>
-        internal static string GetFromRegistry(string subKey)
+        internal static string GetFromRegistry(string valueName)
         {
             string returnValue = null;
             RegistryKey regCU = Registry.CurrentUser;
             // OpenSubKey opens read-only and returns null if the key does not exist, so nothing is
             // created here.
-            using (RegistryKey keySIRegisteryClass =
+            using (RegistryKey key =
                 regCU.OpenSubKey(baseRegistryHistoryKey))
-                if (keySIRegisteryClass != null)
+                if (key != null)
                 {
                     try
                     {
-                        returnValue = (string)keySIRegisteryClass.GetValue(subKey);
+                        returnValue = (string)key.GetValue(valueName);
                     }
                     catch (Exception e)
                     {
                         MessageBox.Show("Reading registry " +
-                            subKey + ":" + e);
+                            valueName + ":" + e);
                     }
                 }
 
@@ -88,15 +88,14 @@ namespace IEDownloadCatcher
 		internal static string GetMyPath()
         {
 			string returnValue = null;
-			Microsoft.Win32.RegistryKey regCU =
-			   Microsoft.Win32.Registry.CurrentUser;
-			using (Microsoft.Win32.RegistryKey keySIRegisteryClass =
+			RegistryKey regCU = Registry.CurrentUser;
+			using (RegistryKey key =
 				regCU.OpenSubKey(baseRegistryKey))
-				if (keySIRegisteryClass != null)
+				if (key != null)
 				{
 					try
 					{
-						returnValue = (string)keySIRegisteryClass.GetValue("root");
+						returnValue = (string)key.GetValue("root");
 					}
 					catch (Exception e)
 					{
@@ -110,13 +109,13 @@ namespace IEDownloadCatcher
 		public static void SetMyPath(string path)
 		{
 			RegistryKey regCU = Registry.CurrentUser;
-			using (RegistryKey keySIRegisteryClass =
+			using (RegistryKey key =
 				regCU.CreateSubKey(baseRegistryKey))
-				if (keySIRegisteryClass != null)
+				if (key != null)
 				{
 					try
 					{
-						keySIRegisteryClass.SetValue("root", path);
+						key.SetValue("root", path);
 					}
 					catch (Exception e)
 					{
