@@ -72,12 +72,12 @@ namespace IEDownloadCatcher
             {
                 m_pIWebBrowser = (IWebBrowser2)site;
                 ((DWebBrowserEvents2_Event)m_pIWebBrowser).BeforeNavigate2 +=
-                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforenavigateEventHandler);
+                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforeNavigateEventHandler);
             }
             else
             {
                 ((DWebBrowserEvents2_Event)m_pIWebBrowser).BeforeNavigate2 -=
-                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforenavigateEventHandler);
+                    new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.BeforeNavigateEventHandler);
                 m_pIWebBrowser = null;
             }
             return 0;
@@ -99,7 +99,7 @@ namespace IEDownloadCatcher
         /// Runs before each navigation and records the page being left, so the following download
         /// can use it as referer.
         /// </summary>
-        private void BeforenavigateEventHandler(object pDisp, ref object URL, ref object Flags,
+        private void BeforeNavigateEventHandler(object pDisp, ref object URL, ref object Flags,
                     ref object TargetFrameName, ref object PostData,
                     ref object Headers, ref bool Cancel)
         {
@@ -116,8 +116,7 @@ namespace IEDownloadCatcher
                 //Save current cookie data for current page if any
                 if (myDocument != null && myDocument.cookie != null)
                 {
-                    string domainCookie = myDocument.cookie;
-                    RegistryManager.SaveToRegistry("Cookie", domainCookie);
+                    RegistryManager.SaveToRegistry("Cookie", myDocument.cookie);
                 }
                 // A page without cookies, or a document that is not HTML, clears the ones saved
                 // from the page before.
