@@ -34,7 +34,7 @@ namespace SetupCustomTasks
 			base.Install(savedState);
 			// Determine where we are running
 
-			// Path to assembly is given in savedState.
+			// Path to assembly is given in the context parameters.
 			string assemblyPath = Context.Parameters["assemblypath"];
 			// The prefix up to the file name keeps its trailing backslash, and every path built
 			// below is appended straight onto it. If "assemblypath" does not contain this file
@@ -43,12 +43,12 @@ namespace SetupCustomTasks
 
 			//-- ngen the agents
 
-			String faterName = strBasePath + "Faster Downloader.exe";
+			String downloaderName = strBasePath + "Faster Downloader.exe";
 			String catcherName = strBasePath + "IEDownloadCatcher.dll";
 
 			// Each ngen run is waited for, so the compilations happen one after another and finish
 			// before the browser steps.
-			ProcessStartInfo pi0 = new ProcessStartInfo(GetNgenPath(), "install \""+faterName+"\"");
+			ProcessStartInfo pi0 = new ProcessStartInfo(GetNgenPath(), "install \""+downloaderName+"\"");
 			pi0.UseShellExecute=false;
 			pi0.CreateNoWindow=true;
 			Process p0 = Process.Start(pi0);
@@ -282,7 +282,7 @@ namespace SetupCustomTasks
 		/// Unzips the given zip file to the specified path.
 		/// </summary>
 		/// <param name="strFileName">String containing name of zip to unzip</param>
-		/// <param name="strExtractTo">String contatining path to unzip files to</param>
+		/// <param name="strExtractTo">String containing path to unzip files to</param>
 		/// <returns>True if successfully extracted files</returns>
 		private static bool Unzip(string strFileName, string strExtractTo)
 		{
